@@ -639,7 +639,7 @@ namespace Blockhead
                 1,
                 0,
                 false,
-                new Inventory(1, 3,2,2),
+                new Inventory(1, 3,2,2, 0, 0),
                 100,
                 1);
 

@@ -1,16 +1,16 @@
 namespace Blockhead
 {
-    public enum ANIMATIONTYPE { HUD, Game, None }
+    public enum ANIMATIONTYPE { HUD, Game, None, Editor }
 
-    public enum CameraType { Player, NPC }
+    public enum CameraType { Player, NPC, FirstPerson }
 
     public enum GAMESTATE { Outside, InTransission, Inside, NextWave }
 
     enum MENUENTRYTYPE { Interactive, Static }
 
-    public enum NPCSTATE { Alive, Dead }
+    public enum NPCSTATE { Alive, Running = Alive, Dead }
 
-    public enum NPCTYPE { Zombie, Other }
+    public enum NPCTYPE { Zombie, Lurker = Zombie, Cheerleader, Other }
 
     /// <summary>
     /// Declaration order fixes the values 0 to 5. Reordering changes any stored value or any index

@@ -87,7 +87,7 @@ namespace Blockhead
                     line++;
                     menuLines.Add(gunpowderLine);
                 }
-                if (item.itemsReqForBuild.Primary != WEAPONNAME.NONE)
+                if (item.itemsReqForBuild.Primary != WEAPONNAME.None)
                 {
                     // Weapon requirements display as 0 / 1 or 1 / 1. Owning the weapon counts as 1
                     // against a need of 1, so the row stays red until the weapon is in the
@@ -96,7 +96,7 @@ namespace Blockhead
                     line++;
                     menuLines.Add(primaryWeaponLine);
                 }
-                if (item.itemsReqForBuild.Secondary != WEAPONNAME.NONE)
+                if (item.itemsReqForBuild.Secondary != WEAPONNAME.None)
                 {
                     secondaryWeaponLine = new MenuLine(content, gamefont, item.itemsReqForBuild.Secondary.ToString(), player.inventory.ContainsWeapon(item.itemsReqForBuild.Secondary) == true ? 1 : 0, 1, viewport, line);
                     line++;

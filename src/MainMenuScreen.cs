@@ -63,6 +63,7 @@ namespace Blockhead
             // A background thread watches trial status so the menu can change once the game is
             // bought.
             statusThread = new Thread(CheckTrialModeStatus);
+            statusThread.IsBackground = true;
             statusThread.Start();
         }
 
@@ -140,7 +141,6 @@ namespace Blockhead
             }
             // Once the full game is owned, the unlock entry is removed and the thread ends.
             MenuEntries.Remove(unlockMenuEntry);
-            statusThread.Abort();
         }
         /// <summary>
         /// When the user cancels the main menu, ask if theyre sure they want to exit, and respond accordingly.

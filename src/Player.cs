@@ -140,7 +140,7 @@ namespace Blockhead
                                     damageGiven = true;
                                     //for custom particles
                                     if (emitters != null)
-                                        emitters.Add(new ParticleSystem(content, viewPort, useableParticles, new Vector3(enemy.modelPosition.X, (enemy.npcType == NPCTYPES.Zombie ? 600f : 250f), enemy.modelPosition.Z), 5, 12, 1000, this.camera.world.Translation - enemy.modelPosition, new Vector3(0, -0.007f, 0), activeWeapon.splashAmount));
+                                        emitters.Add(new ParticleSystem(content, viewPort, useableParticles, new Vector3(enemy.modelPosition.X, (enemy.npcType == NPCTYPE.Zombie ? 600f : 250f), enemy.modelPosition.Z), 5, 12, 1000, this.camera.world.Translation - enemy.modelPosition, new Vector3(0, -0.007f, 0), activeWeapon.splashAmount));
                                 }
                             }
                             #endregion

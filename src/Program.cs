@@ -10,6 +10,7 @@ namespace Blockhead
         {
             using (GameStateManagementGame game = new GameStateManagementGame())
             {
+                game.Components.Add(new VirtualGamePad(game));
                 game.Run();
             }
         }

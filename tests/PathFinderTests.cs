@@ -1,0 +1,76 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using BoxCollider;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Xunit;
+
+namespace Blockhead.Tests
+{
+    [Collection("Graphics")]
+    public class PathFinderTests
+    {
+        private static readonly Vector3 Npc = new Vector3(-1000, 100, 0);
+        private static readonly Vector3 Target = new Vector3(1000, 100, 0);
+
+        private readonly GraphicsDevice device;
+
+        public PathFinderTests(GraphicsFixture fixture)
+        {
+            device = fixture.GraphicsDevice;
+        }
+
+        // A wall in the plane x = 0 from z = -halfLength to halfLength, between the NPC and the target.
+        private CollisionMesh Wall(float halfLength)
+        {
+            return TestMeshes.Mesh(device, TestMeshes.Quad(new Vector3(0, 0, -halfLength), new Vector3(0, 0, halfLength), new Vector3(0, 3000, halfLength), new Vector3(0, 3000, -halfLength)));
+        }
+
+        // Links the nodes that see each other, then runs the search step by step to its end.
+        private static PathFinder Search(CollisionMesh mesh, params Vector3[] positions)
+        {
+            List<PathFinder.SearchNode> nodes = positions.Select((p, i) => new PathFinder.SearchNode(p, i, 0, 0)).ToList();
+            nodes.ForEach(n => n.FindAccessableNodes(nodes, mesh));
+
+            PathFinder finder = new PathFinder { TimeStep = 1 };
+            finder.Initialize(nodes, Target, mesh);
+            finder.Update(new GameTime(TimeSpan.Zero, TimeSpan.Zero), Npc, Target, mesh);
+            finder.Reset();
+            for (int step = 0; step < 20 && finder.IsSearching; step++)
+            {
+                finder.Update(new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(1)), Npc, Target, mesh);
+            }
+            return finder;
+        }
+
+        [Fact]
+        public void FindsPathAroundWall()
+        {
+            CollisionMesh mesh = Wall(500);
+
+            PathFinder finder = Search(mesh, Npc, new Vector3(-1000, 100, 1500), new Vector3(1000, 100, 1500));
+
+            Assert.Equal(SearchStatus.PathFound, finder.SearchStatus);
+            List<Vector3> path = finder.FinalPath().ToList();
+            Assert.Equal(Npc, path.First());
+            Assert.Equal(Target, path.Last());
+            Assert.True(path.Count >= 3);
+            for (int i = 1; i < path.Count; i++)
+            {
+                Assert.False(PathFinder.SearchNode.RayIntersectTerrain(path[i - 1], path[i], mesh));
+            }
+        }
+
+        [Fact]
+        public void ReportsNoPathWhenWallBlocksEveryRoute()
+        {
+            CollisionMesh mesh = Wall(100000);
+
+            PathFinder finder = Search(mesh, Npc, new Vector3(-1000, 100, 1500), new Vector3(1000, 100, 1500));
+
+            Assert.Equal(SearchStatus.NoPath, finder.SearchStatus);
+            Assert.Empty(finder.FinalPath());
+        }
+    }
+}

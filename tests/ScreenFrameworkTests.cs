@@ -1,0 +1,257 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace Blockhead.Tests
+{
+    /// <summary>
+    /// The screen framework and its menus, driven by hand-set input. Only the last test needs
+    /// built content (menufont).
+    /// </summary>
+    [Collection("Graphics")]
+    public class ScreenFrameworkTests
+    {
+        readonly GraphicsFixture fixture;
+        static readonly GameTime OneSecond = new GameTime(TimeSpan.FromSeconds(10), TimeSpan.FromSeconds(1));
+
+        public ScreenFrameworkTests(GraphicsFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        #region Helpers
+
+        class MainMenuProbe : MainMenuScreen
+        {
+            public IList<MenuEntry> Entries { get { return MenuEntries; } }
+        }
+
+        class TestMenu : MenuScreen
+        {
+            public List<string> Chosen = new List<string>();
+
+            public TestMenu(params MenuEntry[] entries) : base("Test")
+            {
+                foreach (MenuEntry entry in entries)
+                {
+                    entry.Selected += (sender, e) => Chosen.Add(((MenuEntry)sender).Text);
+                    MenuEntries.Add(entry);
+                }
+            }
+        }
+
+        class RecordingScreen : GameScreen
+        {
+            public int Inputs, Draws, Loads;
+            public bool Covered;
+
+            public RecordingScreen(bool popup) { IsPopup = popup; }
+            public override void LoadContent() { Loads++; }
+            public override void HandleInput(InputState input) { Inputs++; }
+            public override void Draw(GameTime gameTime) { Draws++; }
+            public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
+            {
+                Covered = coveredByOtherScreen;
+                base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
+            }
+        }
+
+        static void Press(GameScreen screen, Keys key)
+        {
+            InputState input = new InputState();
+            for (int i = 0; i < InputState.MaxInputs; i++)
+                input.CurrentKeyboardStates[i] = new KeyboardState(key);
+            screen.HandleInput(input);
+        }
+
+        // A main menu on a fresh manager, once the trial thread has inserted Unlock.
+        MainMenuProbe OpenMainMenu(out ScreenManager manager)
+        {
+            manager = new ScreenManager(fixture.Game);
+            MainMenuProbe main = new MainMenuProbe();
+            manager.AddScreen(main, null);
+            Assert.True(SpinWait.SpinUntil(() => main.Entries.Count == 7, 5000));
+            return main;
+        }
+
+        static GameScreen Top(ScreenManager manager)
+        {
+            return manager.GetScreens().Last();
+        }
+
+        static object Field(object target, string name)
+        {
+            return target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
+        }
+
+        #endregion
+
+        [Fact]
+        public void MainMenu_ListsItsEntries_UnlockJustAboveExit()
+        {
+            ScreenManager manager;
+            MainMenuProbe main = OpenMainMenu(out manager);
+
+            Assert.Equal(new[] { "Start Survival", "Options", "Controls", "Tutorial", "Credits", "Unlock Full Game", "Exit" },
+                         main.Entries.Select(e => e.Text).ToArray());
+        }
+
+        [Fact]
+        public void Selection_StartsOnFirstSelectable_WrapsAndSkipsStaticRows()
+        {
+            TestMenu menu = new TestMenu(new StaticMenuEntry("Header", "", ""), new MenuEntry("A"),
+                                         new StaticMenuEntry("Row", "$1", ""), new MenuEntry("B"));
+
+            Press(menu, Keys.Enter);
+            Press(menu, Keys.Down);
+            Press(menu, Keys.Enter);
+            Press(menu, Keys.Down);
+            Press(menu, Keys.Enter);
+            Press(menu, Keys.Up);
+            Press(menu, Keys.Enter);
+
+            Assert.Equal(new[] { "A", "B", "A", "B" }, menu.Chosen);
+        }
+
+        [Fact]
+        public void Options_CycleAndToggle_AndTheNextGameGetsThem()
+        {
+            ScreenManager manager;
+            MainMenuProbe main = OpenMainMenu(out manager);
+
+            Press(main, Keys.Down);
+            Press(main, Keys.Enter);
+            OptionsMenuScreen options = Assert.IsType<OptionsMenuScreen>(Top(manager));
+            Press(options, Keys.Enter);          // Difficulty: Easy -> Medium
+            Press(options, Keys.Down);
+            Press(options, Keys.Enter);          // Invert Horizontal: Yes
+            Press(options, Keys.Down);
+            Press(options, Keys.Enter);          // Invert Vertical: Yes
+            Press(options, Keys.Escape);
+            Assert.True(options.IsExiting);
+
+            Press(main, Keys.Up);
+            Press(main, Keys.Enter);             // Start Survival
+            LoadingScreen loading = Assert.IsType<LoadingScreen>(Top(manager));
+            object game = ((GameScreen[])Field(loading, "screensToLoad"))[0];
+
+            Assert.IsType<ClassicGameplayScreen>(game);
+            Assert.Equal(2, Field(game, "currentDifficulty"));   // Medium (1), plus one
+            Assert.True((bool)Field(game, "InvertX"));
+            Assert.True((bool)Field(game, "InvertY"));
+        }
+
+        [Fact]
+        public void ControlsTutorialCredits_OpenFromTheMenu_AndCloseOnCancel()
+        {
+            ScreenManager manager;
+            MainMenuProbe main = OpenMainMenu(out manager);
+            Type[] panels = { typeof(ControlsMenuScreen), typeof(TutorialMenuScreen), typeof(CreditsMenuScreen) };
+
+            Press(main, Keys.Down);
+            foreach (Type panel in panels)
+            {
+                Press(main, Keys.Down);
+                Press(main, Keys.Enter);
+                Assert.IsType(panel, Top(manager));
+
+                Press(Top(manager), Keys.Escape);
+                manager.Update(OneSecond);
+                Assert.Same(main, Top(manager));
+            }
+        }
+
+        [Fact]
+        public void Exit_AsksFirst_CancelReturns_AcceptEndsTheGame()
+        {
+            ScreenManager manager;
+            MainMenuProbe main = OpenMainMenu(out manager);
+            FieldInfo shouldExit = typeof(Game).GetField("_shouldExit", BindingFlags.NonPublic | BindingFlags.Instance);
+
+            Press(main, Keys.Up);                // wraps from Start Survival to Exit
+            Press(main, Keys.Enter);
+            GameScreen box = Assert.IsType<MessageBoxScreen>(Top(manager));
+            Assert.StartsWith("Are You Sure You Want to Quit?", (string)Field(box, "message"));
+            Press(box, Keys.Escape);
+            Assert.True(box.IsExiting);
+            Assert.False((bool)shouldExit.GetValue(fixture.Game));
+
+            Press(main, Keys.Enter);
+            box = Assert.IsType<MessageBoxScreen>(Top(manager));
+            try
+            {
+                Press(box, Keys.Enter);
+                Assert.True((bool)shouldExit.GetValue(fixture.Game));
+            }
+            finally
+            {
+                shouldExit.SetValue(fixture.Game, false);
+                typeof(Game).GetField("_suppressDraw", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(fixture.Game, false);
+            }
+        }
+
+        [Fact]
+        public void Manager_GivesInputToTopOnly_PopupsLeaveScreensBelowVisible()
+        {
+            ScreenManager manager = new ScreenManager(fixture.Game);
+            RecordingScreen bottom = new RecordingScreen(false);
+            RecordingScreen popup = new RecordingScreen(true);
+            manager.AddScreen(bottom, null);
+            manager.AddScreen(popup, null);
+
+            manager.Update(OneSecond);
+            manager.Draw(OneSecond);
+            Assert.Equal(new[] { 0, 1 }, new[] { bottom.Inputs, popup.Inputs });
+            Assert.False(bottom.Covered);
+            Assert.Equal(new[] { 1, 1 }, new[] { bottom.Draws, popup.Draws });
+
+            RecordingScreen top = new RecordingScreen(false);
+            manager.AddScreen(top, null);
+            manager.Update(OneSecond);
+            manager.Draw(OneSecond);
+            Assert.Equal(new[] { 0, 1, 1 }, new[] { bottom.Inputs, popup.Inputs, top.Inputs });
+            Assert.True(bottom.Covered && popup.Covered);
+            Assert.Equal(new[] { 1, 1, 1 }, new[] { bottom.Draws, popup.Draws, top.Draws });
+        }
+
+        [Fact]
+        public void Input_PadFromAnyPlayerIsReported_HeldIsNotNew_BackCancelsButDoesNotPause()
+        {
+            InputState input = new InputState();
+            input.CurrentGamePadStates[2] = new GamePadState(Vector2.Zero, Vector2.Zero, 0, 0, Buttons.A | Buttons.Back);
+            PlayerIndex who;
+
+            Assert.True(input.IsMenuSelect(null, out who));
+            Assert.Equal(PlayerIndex.Three, who);
+            Assert.False(input.IsMenuSelect(PlayerIndex.One, out who));
+            Assert.True(input.IsMenuCancel(PlayerIndex.Three, out who));
+            Assert.False(input.IsPauseGame(PlayerIndex.Three));
+
+            input.LastGamePadStates[2] = input.CurrentGamePadStates[2];
+            Assert.False(input.IsMenuSelect(null, out who));
+        }
+
+        [Fact]
+        public void Initialize_LoadsEarlierScreens_AndDrawsAStoreMenu()
+        {
+            ScreenManager manager = new ScreenManager(fixture.Game);
+            RecordingScreen early = new RecordingScreen(false);
+            manager.AddScreen(early, null);
+            Assert.Equal(0, early.Loads);
+
+            manager.Initialize();
+            Assert.Equal(1, early.Loads);
+            Assert.NotNull(manager.Font);
+
+            manager.AddScreen(new StoreScreen(null, fixture.Game.Content, fixture.GraphicsDevice.Viewport, null, 0), null);
+            manager.Update(OneSecond);
+            manager.Draw(OneSecond);
+            manager.FadeBackBufferToBlack(0.5f);
+        }
+    }
+}
