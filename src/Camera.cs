@@ -164,10 +164,7 @@ namespace Blockhead
             // LookAt is kept one unit in front of Position.
             _lookAt = transformedReference + Position;
 
-            Position += shakeOffset;
-            _lookAt += shakeOffset;
-
-            _viewMatrix = Matrix.CreateLookAt(Position, _lookAt, Vector3.Up);
+            _viewMatrix = Matrix.CreateLookAt(Position + shakeOffset, _lookAt + shakeOffset, Vector3.Up);
         }
 
         public void UpdateViewMatrix()

@@ -1275,7 +1275,7 @@ namespace Blockhead
                             player.AdjustMoney((int)(player.activeWeapon.Cost / 3));
                             player.activeWeapon = null;
                             player.AddOrReplaceWeapon(Fists);
-                            if (player.secondaryWeapon.weaponName == WEAPONNAME.Fists)
+                            if (player.secondaryWeapon != null && player.secondaryWeapon.weaponName == WEAPONNAME.Fists)
                             {
                                 player.secondaryWeapon = null;
                             }

@@ -6,6 +6,7 @@ using System.Threading;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
+using static Blockhead.Tests.ScreenDriver;
 
 namespace Blockhead.Tests
 {
@@ -25,11 +26,6 @@ namespace Blockhead.Tests
         }
 
         #region Helpers
-
-        class MainMenuProbe : MainMenuScreen
-        {
-            public IList<MenuEntry> Entries { get { return MenuEntries; } }
-        }
 
         class TestMenu : MenuScreen
         {
@@ -61,41 +57,13 @@ namespace Blockhead.Tests
             }
         }
 
-        static void Press(GameScreen screen, Keys key)
-        {
-            InputState input = new InputState();
-            for (int i = 0; i < InputState.MaxInputs; i++)
-                input.CurrentKeyboardStates[i] = new KeyboardState(key);
-            screen.HandleInput(input);
-        }
-
-        // A main menu on a fresh manager, once the trial thread has inserted Unlock.
-        MainMenuProbe OpenMainMenu(out ScreenManager manager)
-        {
-            manager = new ScreenManager(fixture.Game);
-            MainMenuProbe main = new MainMenuProbe();
-            manager.AddScreen(main, null);
-            Assert.True(SpinWait.SpinUntil(() => main.Entries.Count == 7, 5000));
-            return main;
-        }
-
-        static GameScreen Top(ScreenManager manager)
-        {
-            return manager.GetScreens().Last();
-        }
-
-        static object Field(object target, string name)
-        {
-            return target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
-        }
-
         #endregion
 
         [Fact]
         public void MainMenu_ListsItsEntries_UnlockJustAboveExit()
         {
             ScreenManager manager;
-            MainMenuProbe main = OpenMainMenu(out manager);
+            MainMenuProbe main = OpenMainMenu(fixture.Game, out manager);
 
             Assert.Equal(new[] { "Start Survival", "Options", "Controls", "Tutorial", "Credits", "Unlock Full Game", "Exit" },
                          main.Entries.Select(e => e.Text).ToArray());
@@ -122,7 +90,7 @@ namespace Blockhead.Tests
         public void Options_CycleAndToggle_AndTheNextGameGetsThem()
         {
             ScreenManager manager;
-            MainMenuProbe main = OpenMainMenu(out manager);
+            MainMenuProbe main = OpenMainMenu(fixture.Game, out manager);
 
             Press(main, Keys.Down);
             Press(main, Keys.Enter);
@@ -150,7 +118,7 @@ namespace Blockhead.Tests
         public void ControlsTutorialCredits_OpenFromTheMenu_AndCloseOnCancel()
         {
             ScreenManager manager;
-            MainMenuProbe main = OpenMainMenu(out manager);
+            MainMenuProbe main = OpenMainMenu(fixture.Game, out manager);
             Type[] panels = { typeof(ControlsMenuScreen), typeof(TutorialMenuScreen), typeof(CreditsMenuScreen) };
 
             Press(main, Keys.Down);
@@ -170,7 +138,7 @@ namespace Blockhead.Tests
         public void Exit_AsksFirst_CancelReturns_AcceptEndsTheGame()
         {
             ScreenManager manager;
-            MainMenuProbe main = OpenMainMenu(out manager);
+            MainMenuProbe main = OpenMainMenu(fixture.Game, out manager);
             FieldInfo shouldExit = typeof(Game).GetField("_shouldExit", BindingFlags.NonPublic | BindingFlags.Instance);
 
             Press(main, Keys.Up);                // wraps from Start Survival to Exit

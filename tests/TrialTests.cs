@@ -7,6 +7,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
+using static Blockhead.Tests.ScreenDriver;
 
 namespace Blockhead.Tests
 {
@@ -22,21 +23,6 @@ namespace Blockhead.Tests
         public TrialTests(GraphicsFixture fixture)
         {
             this.fixture = fixture;
-        }
-
-        class MainMenuProbe : MainMenuScreen
-        {
-            public IList<MenuEntry> Entries { get { return MenuEntries; } }
-        }
-
-        /// <summary>A main menu on a fresh manager, once the trial thread has inserted Unlock.</summary>
-        MainMenuProbe OpenMainMenu(out ScreenManager manager)
-        {
-            manager = new ScreenManager(fixture.Game);
-            MainMenuProbe main = new MainMenuProbe();
-            manager.AddScreen(main, null);
-            Assert.True(SpinWait.SpinUntil(() => main.Entries.Count == 7, 5000));
-            return main;
         }
 
         /// <summary>Moves up from Start Survival past Exit to Unlock and selects it with A on the player's pad.</summary>
@@ -55,15 +41,15 @@ namespace Blockhead.Tests
         public void UnlockFullGame_OpensNoStore_AndOtherPlayersMustSignIn()
         {
             ScreenManager manager;
-            MainMenuProbe main = OpenMainMenu(out manager);
+            MainMenuProbe main = OpenMainMenu(fixture.Game, out manager);
             SelectUnlock(main, PlayerIndex.One);
             Assert.Same(main, manager.GetScreens().Last());
             Assert.True(Guide.IsTrialMode);
             Assert.Contains("Unlock Full Game", main.Entries.Select(e => e.Text));
 
-            SelectUnlock(OpenMainMenu(out manager), PlayerIndex.Two);
+            SelectUnlock(OpenMainMenu(fixture.Game, out manager), PlayerIndex.Two);
             GameScreen box = Assert.IsType<MessageBoxScreen>(manager.GetScreens().Last());
-            string message = (string)typeof(MessageBoxScreen).GetField("message", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
+            string message = (string)Field(box, "message");
             Assert.StartsWith("Please sign into an active Live user profile", message);
         }
 
@@ -71,7 +57,7 @@ namespace Blockhead.Tests
         public void FullGame_SetByTheTest_DropsUnlockFromTheMainMenu()
         {
             ScreenManager manager;
-            MainMenuProbe main = OpenMainMenu(out manager);
+            MainMenuProbe main = OpenMainMenu(fixture.Game, out manager);
             try
             {
                 Guide.IsTrialMode = false;
