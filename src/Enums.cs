@@ -10,7 +10,7 @@ namespace Blockhead
 
     public enum NPCSTATE { Alive, Running = Alive, Dead }
 
-    public enum NPCTYPE { Zombie, Lurker = Zombie, Cheerleader, Other }
+    public enum NPCTYPE { Zombie, Lurker = Zombie, Other, Cheerleader }
 
     /// <summary>
     /// Declaration order fixes the values 0 to 5. Reordering changes any stored value or any index
