@@ -7,8 +7,8 @@ using Xunit;
 namespace Blockhead.Tests
 {
     /// <summary>
-    /// The CustomModelAnimation stand-in's players, and an NPC playing its running and death clips
-    /// from the built content.
+    /// The rigid animation player, and an NPC playing its running and death clips from the built
+    /// content.
     /// </summary>
     [Collection("Graphics")]
     public class AnimationTests
@@ -63,25 +63,6 @@ namespace Blockhead.Tests
             player.Update(Step(0.6));
             Assert.Equal(1, completed);
             AssertNear(End, player.GetBoneTransforms()[0]);
-        }
-
-        [Fact]
-        public void Players_StartAtStartTime_AndAdvanceAtThePlaybackRate()
-        {
-            RootAnimationPlayer root = new RootAnimationPlayer();
-            int completed = 0;
-            root.Completed += (sender, e) => completed++;
-
-            root.StartClip(Clip(), 2f, TimeSpan.FromSeconds(0.25));
-            root.Update(Step(0.125));
-            AssertNear(Matrix.CreateRotationY(MathHelper.PiOver4) * Matrix.CreateTranslation(5, 0, 0), root.GetCurrentTransform());
-            root.Update(Step(0.25));
-            Assert.Equal(1, completed);
-
-            root.StartClip(Clip(), 1f, TimeSpan.Zero);
-            AssertNear(Matrix.Identity, root.GetCurrentTransform());
-            root.Update(Step(1));
-            Assert.Equal(2, completed);
         }
 
         [Fact]

@@ -72,14 +72,6 @@ namespace Blockhead.Tests
             return game;
         }
 
-        /// <summary>Player one's pad holding the given buttons.</summary>
-        static InputState Pad(Buttons buttons)
-        {
-            InputState input = new InputState();
-            input.CurrentGamePadStates[0] = new GamePadState(Vector2.Zero, Vector2.Zero, 0, 0, buttons);
-            return input;
-        }
-
         static T Find<T>(ScreenManager manager) where T : GameScreen
         {
             return manager.GetScreens().OfType<T>().SingleOrDefault();
@@ -154,6 +146,63 @@ namespace Blockhead.Tests
             Assert.Equal(GAMESTATE.InTransission, Field(game, "gameState"));
             Assert.All(enemies, e => Assert.True(e.deathAnimationComplete));
             Assert.Equal(wave.maxEnemiesOnMap / 2, enemies.Count);       // no respawn after the wave
+        }
+
+        [Fact]
+        public void RightTrigger_HurtsTheEnemyInFront_UsingARound_AndXReloadsFromTheReserve()
+        {
+            ScreenManager manager;
+            ClassicGameplayScreen game = StartGame(out manager);
+            Player player = (Player)Field(game, "player");
+            Weapon gun = (Weapon)Field(game, "Eliminator");
+            player.AddOrReplaceWeapon(gun);                  // bought: five clips in reserve
+            player.SwitchWeapons();
+            for (int i = 0; i < 150; i++)
+            {
+                game.Update(Tick(), false, false);
+                game.HandleInput(Pad(Buttons.None));         // the player drops onto the ground
+            }
+            Vector3 eye = player.camera.world.Translation;
+            Vector3 front = eye + player.camera.world.Forward * 600;
+            NPC zombie = new NPC(fixture.Game.Content, fixture.GraphicsDevice.Viewport, null, @"Models\NPC\Zombie\ZombieNew",
+                @"Models\NPC\Zombie\ZombieDyingNew", NPCTYPE.Zombie, new Vector3(front.X, 250, front.Z), eye, 0, 100, 500, 600, 4, 1050, 100);
+            zombie.Update(Tick(), null, eye);                // standing, as a wave's update leaves it
+            ((List<NPC>)Field(game, "Enemies")).Add(zombie);
+
+            game.HandleInput(Pad(Buttons.RightTrigger));
+            Assert.Equal(100 - gun.Damage, Field(zombie, "health"));
+            Assert.Equal(gun.ClipSize - 1, gun.AmmoLeftInClip);
+
+            for (int i = 0; i < 120 && gun.playingRigidAnimation; i++)
+            {
+                game.Update(Tick(), false, false);
+                game.HandleInput(Pad(Buttons.None));         // the shot's animation plays out
+            }
+            int reserve = gun.TotalAmmo;
+            game.HandleInput(Pad(Buttons.X));
+            Assert.Equal(gun.ClipSize, gun.AmmoLeftInClip);
+            Assert.Equal(reserve - 1, gun.TotalAmmo);
+        }
+
+        [Fact]
+        public void LeftBumper_PicksUpTheResourcesInReach_Only()
+        {
+            ScreenManager manager;
+            ClassicGameplayScreen game = StartGame(out manager);
+            Player player = (Player)Field(game, "player");
+            Vector3 eye = player.camera.world.Translation;
+            Resource near = new Resource(fixture.Game.Content, new Vector3(eye.X + 300, 250, eye.Z), RESOURCETYPE.Wood);
+            Resource far = new Resource(fixture.Game.Content, new Vector3(eye.X, 250, eye.Z + 500), RESOURCETYPE.Iron);
+            List<Resource> resources = (List<Resource>)Field(game, "Resources");
+            resources.Clear();
+            resources.AddRange(new[] { near, far });
+
+            game.HandleInput(Pad(Buttons.LeftShoulder));
+
+            Assert.Equal(new[] { 1, 0 }, new[] { player.inventory.Wood, player.inventory.Iron });
+            Assert.Equal(1, player.resourcesCollected);
+            Assert.False(near.active);
+            Assert.True(far.active);
         }
 
         [Fact]

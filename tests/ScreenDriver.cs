@@ -9,28 +9,29 @@ using Xunit;
 namespace Blockhead.Tests
 {
     /// <summary>
-    /// What the screen tests share: key presses, the main menu, the top screen and the game's
-    /// private fields.
+    /// What the screen tests share: key presses, pad states, menus, the top screen and the
+    /// game's private fields.
     /// </summary>
     static class ScreenDriver
     {
         /// <summary>
-        /// The main menu with its entries in view.
+        /// A menu's entries, as the menu holds them.
         /// </summary>
-        public class MainMenuProbe : MainMenuScreen
+        public static IList<MenuEntry> Entries(MenuScreen menu)
         {
-            public IList<MenuEntry> Entries { get { return MenuEntries; } }
+            return (IList<MenuEntry>)typeof(MenuScreen).GetProperty("MenuEntries", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(menu);
         }
 
         /// <summary>
-        /// A main menu on a fresh manager, once the trial thread has inserted Unlock.
+        /// A main menu on a fresh, initialised manager, once the trial thread has inserted Unlock.
         /// </summary>
-        public static MainMenuProbe OpenMainMenu(Game game, out ScreenManager manager)
+        public static MainMenuScreen OpenMainMenu(Game game, out ScreenManager manager)
         {
             manager = new ScreenManager(game);
-            MainMenuProbe main = new MainMenuProbe();
+            manager.Initialize();
+            MainMenuScreen main = new MainMenuScreen();
             manager.AddScreen(main, null);
-            Assert.True(SpinWait.SpinUntil(() => main.Entries.Count == 7, 5000));
+            Assert.True(SpinWait.SpinUntil(() => Entries(main).Count == 7, 5000));
             return main;
         }
 
@@ -43,6 +44,16 @@ namespace Blockhead.Tests
             for (int i = 0; i < InputState.MaxInputs; i++)
                 input.CurrentKeyboardStates[i] = new KeyboardState(key);
             screen.HandleInput(input);
+        }
+
+        /// <summary>
+        /// Player one's pad holding the given buttons.
+        /// </summary>
+        public static InputState Pad(Buttons buttons)
+        {
+            InputState input = new InputState();
+            input.CurrentGamePadStates[0] = new GamePadState(Vector2.Zero, Vector2.Zero, 0, 0, buttons);
+            return input;
         }
 
         public static GameScreen Top(ScreenManager manager)

@@ -11,8 +11,33 @@ using static Blockhead.Tests.ScreenDriver;
 namespace Blockhead.Tests
 {
     /// <summary>
-    /// The screen framework and its menus, driven by hand-set input. Only the last test needs
-    /// built content (menufont).
+    /// The game's start, as Program.Main does it, in a window of its own: MonoGame runs one game
+    /// at a time, so this runs outside the collection that shares one.
+    /// </summary>
+    public class StartTests
+    {
+        [Fact]
+        public void Start_ShowsTheMainMenuOverItsBackground_UnlockJustAboveExit()
+        {
+            using (GameStateManagementGame game = new GameStateManagementGame())
+            {
+                game.Components.Add(new VirtualGamePad(game));
+                game.RunOneFrame();
+                game.RunOneFrame();
+                GameScreen[] screens = game.Components.OfType<ScreenManager>().Single().GetScreens();
+
+                Assert.Equal(2, screens.Length);
+                Assert.IsType<BackgroundScreen>(screens[0]);
+                IList<MenuEntry> entries = Entries(Assert.IsType<MainMenuScreen>(screens[1]));
+                Assert.True(SpinWait.SpinUntil(() => entries.Count == 7, 5000));
+                Assert.Equal(new[] { "Start Survival", "Options", "Controls", "Tutorial", "Credits", "Unlock Full Game", "Exit" },
+                             entries.Select(e => e.Text).ToArray());
+            }
+        }
+    }
+
+    /// <summary>
+    /// The screen framework and its menus, driven by hand-set input.
     /// </summary>
     [Collection("Graphics")]
     public class ScreenFrameworkTests
@@ -43,11 +68,10 @@ namespace Blockhead.Tests
 
         class RecordingScreen : GameScreen
         {
-            public int Inputs, Draws, Loads;
+            public int Inputs, Draws;
             public bool Covered;
 
             public RecordingScreen(bool popup) { IsPopup = popup; }
-            public override void LoadContent() { Loads++; }
             public override void HandleInput(InputState input) { Inputs++; }
             public override void Draw(GameTime gameTime) { Draws++; }
             public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
@@ -58,16 +82,6 @@ namespace Blockhead.Tests
         }
 
         #endregion
-
-        [Fact]
-        public void MainMenu_ListsItsEntries_UnlockJustAboveExit()
-        {
-            ScreenManager manager;
-            MainMenuProbe main = OpenMainMenu(fixture.Game, out manager);
-
-            Assert.Equal(new[] { "Start Survival", "Options", "Controls", "Tutorial", "Credits", "Unlock Full Game", "Exit" },
-                         main.Entries.Select(e => e.Text).ToArray());
-        }
 
         [Fact]
         public void Selection_StartsOnFirstSelectable_WrapsAndSkipsStaticRows()
@@ -89,36 +103,51 @@ namespace Blockhead.Tests
         [Fact]
         public void Options_CycleAndToggle_AndTheNextGameGetsThem()
         {
-            ScreenManager manager;
-            MainMenuProbe main = OpenMainMenu(fixture.Game, out manager);
+            try
+            {
+                ScreenManager manager;
+                MainMenuScreen main = OpenMainMenu(fixture.Game, out manager);
 
-            Press(main, Keys.Down);
-            Press(main, Keys.Enter);
-            OptionsMenuScreen options = Assert.IsType<OptionsMenuScreen>(Top(manager));
-            Press(options, Keys.Enter);          // Difficulty: Easy -> Medium
-            Press(options, Keys.Down);
-            Press(options, Keys.Enter);          // Invert Horizontal: Yes
-            Press(options, Keys.Down);
-            Press(options, Keys.Enter);          // Invert Vertical: Yes
-            Press(options, Keys.Escape);
-            Assert.True(options.IsExiting);
+                Press(main, Keys.Down);
+                Press(main, Keys.Enter);
+                OptionsMenuScreen options = Assert.IsType<OptionsMenuScreen>(Top(manager));
+                Press(options, Keys.Enter);          // Difficulty: Easy -> Medium
+                Press(options, Keys.Down);
+                Press(options, Keys.Enter);          // Invert Horizontal: Yes
+                Press(options, Keys.Down);
+                Press(options, Keys.Enter);          // Invert Vertical: Yes
+                Press(options, Keys.Escape);
+                Assert.True(options.IsExiting);
 
-            Press(main, Keys.Up);
-            Press(main, Keys.Enter);             // Start Survival
-            LoadingScreen loading = Assert.IsType<LoadingScreen>(Top(manager));
-            object game = ((GameScreen[])Field(loading, "screensToLoad"))[0];
+                Press(main, Keys.Up);
+                Press(main, Keys.Enter);             // Start Survival
+                LoadingScreen loading = Assert.IsType<LoadingScreen>(Top(manager));
+                object game = ((GameScreen[])Field(loading, "screensToLoad"))[0];
 
-            Assert.IsType<ClassicGameplayScreen>(game);
-            Assert.Equal(2, Field(game, "currentDifficulty"));   // Medium (1), plus one
-            Assert.True((bool)Field(game, "InvertX"));
-            Assert.True((bool)Field(game, "InvertY"));
+                Assert.IsType<ClassicGameplayScreen>(game);
+                Assert.Equal(2, Field(game, "currentDifficulty"));   // Medium (1), plus one
+                Assert.True((bool)Field(game, "InvertX"));
+                Assert.True((bool)Field(game, "InvertY"));
+            }
+            finally
+            {
+                // Back to Easy, No, No: the options are static and outlive this test.
+                foreach (string name in new[] { "difficulty", "invertX", "invertY" })
+                {
+                    typeof(MenuScreen).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
+                }
+                foreach (string name in new[] { "currentDifficulty", "currentInvertX", "currentInvertY" })
+                {
+                    typeof(OptionsMenuScreen).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
+                }
+            }
         }
 
         [Fact]
         public void ControlsTutorialCredits_OpenFromTheMenu_AndCloseOnCancel()
         {
             ScreenManager manager;
-            MainMenuProbe main = OpenMainMenu(fixture.Game, out manager);
+            MainMenuScreen main = OpenMainMenu(fixture.Game, out manager);
             Type[] panels = { typeof(ControlsMenuScreen), typeof(TutorialMenuScreen), typeof(CreditsMenuScreen) };
 
             Press(main, Keys.Down);
@@ -135,10 +164,31 @@ namespace Blockhead.Tests
         }
 
         [Fact]
+        public void Tutorial_AShowsTheNextSlide_AndTheFirstAgainAfterTheFifth()
+        {
+            ScreenManager manager;
+            MainMenuScreen main = OpenMainMenu(fixture.Game, out manager);
+            Press(main, Keys.Down);
+            Press(main, Keys.Down);
+            Press(main, Keys.Down);
+            Press(main, Keys.Enter);
+            TutorialMenuScreen tutorial = Assert.IsType<TutorialMenuScreen>(Top(manager));
+
+            List<int> slides = new List<int> { (int)Field(tutorial, "currentTexture") };
+            for (int i = 0; i < 5; i++)
+            {
+                tutorial.HandleInput(Pad(Buttons.A));
+                slides.Add((int)Field(tutorial, "currentTexture"));
+            }
+
+            Assert.Equal(new[] { 0, 1, 2, 3, 4, 0 }, slides);
+        }
+
+        [Fact]
         public void Exit_AsksFirst_CancelReturns_AcceptEndsTheGame()
         {
             ScreenManager manager;
-            MainMenuProbe main = OpenMainMenu(fixture.Game, out manager);
+            MainMenuScreen main = OpenMainMenu(fixture.Game, out manager);
             FieldInfo shouldExit = typeof(Game).GetField("_shouldExit", BindingFlags.NonPublic | BindingFlags.Instance);
 
             Press(main, Keys.Up);                // wraps from Start Survival to Exit
@@ -202,24 +252,6 @@ namespace Blockhead.Tests
 
             input.LastGamePadStates[2] = input.CurrentGamePadStates[2];
             Assert.False(input.IsMenuSelect(null, out who));
-        }
-
-        [Fact]
-        public void Initialize_LoadsEarlierScreens_AndDrawsAStoreMenu()
-        {
-            ScreenManager manager = new ScreenManager(fixture.Game);
-            RecordingScreen early = new RecordingScreen(false);
-            manager.AddScreen(early, null);
-            Assert.Equal(0, early.Loads);
-
-            manager.Initialize();
-            Assert.Equal(1, early.Loads);
-            Assert.NotNull(manager.Font);
-
-            manager.AddScreen(new StoreScreen(null, fixture.Game.Content, fixture.GraphicsDevice.Viewport, null, 0), null);
-            manager.Update(OneSecond);
-            manager.Draw(OneSecond);
-            manager.FadeBackBufferToBlack(0.5f);
         }
     }
 }

@@ -67,7 +67,7 @@ namespace Blockhead.Tests
         /// <summary>Moves down to the entry with this text and selects it.</summary>
         static void Choose(MenuScreen menu, string text)
         {
-            IList<MenuEntry> entries = (IList<MenuEntry>)typeof(MenuScreen).GetProperty("MenuEntries", Hidden).GetValue(menu);
+            IList<MenuEntry> entries = Entries(menu);
             FieldInfo selected = typeof(MenuScreen).GetField("selectedEntry", Hidden);
             for (int i = 0; i < 2 * entries.Count && entries[(int)selected.GetValue(menu)].Text != text; i++)
             {

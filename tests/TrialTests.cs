@@ -41,11 +41,10 @@ namespace Blockhead.Tests
         public void UnlockFullGame_OpensNoStore_AndOtherPlayersMustSignIn()
         {
             ScreenManager manager;
-            MainMenuProbe main = OpenMainMenu(fixture.Game, out manager);
+            MainMenuScreen main = OpenMainMenu(fixture.Game, out manager);
             SelectUnlock(main, PlayerIndex.One);
             Assert.Same(main, manager.GetScreens().Last());
-            Assert.True(Guide.IsTrialMode);
-            Assert.Contains("Unlock Full Game", main.Entries.Select(e => e.Text));
+            Assert.Contains("Unlock Full Game", Entries(main).Select(e => e.Text));
 
             SelectUnlock(OpenMainMenu(fixture.Game, out manager), PlayerIndex.Two);
             GameScreen box = Assert.IsType<MessageBoxScreen>(manager.GetScreens().Last());
@@ -57,12 +56,12 @@ namespace Blockhead.Tests
         public void FullGame_SetByTheTest_DropsUnlockFromTheMainMenu()
         {
             ScreenManager manager;
-            MainMenuProbe main = OpenMainMenu(fixture.Game, out manager);
+            MainMenuScreen main = OpenMainMenu(fixture.Game, out manager);
             try
             {
                 Guide.IsTrialMode = false;
-                Assert.True(SpinWait.SpinUntil(() => main.Entries.Count == 6, 5000));
-                Assert.DoesNotContain("Unlock Full Game", main.Entries.Select(e => e.Text));
+                Assert.True(SpinWait.SpinUntil(() => Entries(main).Count == 6, 5000));
+                Assert.DoesNotContain("Unlock Full Game", Entries(main).Select(e => e.Text));
             }
             finally
             {

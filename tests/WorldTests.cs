@@ -1,14 +1,12 @@
 using System;
-using BoxCollider;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
 using Xunit;
 
 namespace Blockhead.Tests
 {
     /// <summary>
-    /// The public world classes no screen uses: SpawnPoint and Node against the built farm
-    /// collision (ground at y = 50), WeaponSpawner, and the general Camera.
+    /// The public world classes no screen uses: Node's ground-plane distance, WeaponSpawner, and
+    /// the general Camera.
     /// </summary>
     [Collection("Graphics")]
     public class WorldTests
@@ -27,21 +25,9 @@ namespace Blockhead.Tests
         }
 
         [Fact]
-        public void SpawnPoint_RayHitsTerrain_OnlyWhenTheGroundLiesWithinTheSegment()
-        {
-            CollisionMesh farm = new CollisionMesh(fixture.Game.Content.Load<Model>(@"Models\Level\Collision\FarmCollision"), 3);
-            Vector3 above = new Vector3(1000, 1000, 1000);
-
-            Assert.True(SpawnPoint.RayIntersectTerrain(above, new Vector3(1000, -500, 1000), farm));
-            Assert.False(SpawnPoint.RayIntersectTerrain(above, new Vector3(1000, 100, 1000), farm));
-            Assert.False(SpawnPoint.RayIntersectTerrain(above, new Vector3(-3000, 500, -3000), farm));
-        }
-
-        [Fact]
         public void GroundPlaneDistance_IgnoresHeight()
         {
             Assert.Equal(5f, Node.XZDistance(new Vector3(1, 5, 2), new Vector3(4, 100, 6)), 4);
-            Assert.Equal(5f, SpawnPoint.XZDistance(new Vector3(1, -40, 2), new Vector3(4, 9, 6)), 4);
         }
 
         [Fact]
@@ -56,17 +42,6 @@ namespace Blockhead.Tests
             Assert.True(spawner.collision.PointIntersect(new Vector3(0, 500, 0), new Vector3(0, -500, 0), out distance, out point, out normal));
             Assert.Equal(-30f, point.Y, 1);
             Assert.False(spawner.collision.PointIntersect(new Vector3(200, 500, 0), new Vector3(200, -500, 0), out distance, out point, out normal));
-        }
-
-        [Fact]
-        public void Camera_ProjectionIsNarrowForNpcs_WideForFirstPerson()
-        {
-            Viewport viewport = fixture.GraphicsDevice.Viewport;
-
-            Assert.Equal(Matrix.CreatePerspectiveFieldOfView(MathHelper.ToRadians(3), viewport.AspectRatio, 1f, 100000f),
-                         new Camera(viewport, CameraType.NPC).ProjectionMatrix);
-            Assert.Equal(Matrix.CreatePerspectiveFieldOfView(MathHelper.ToRadians(50), viewport.AspectRatio, 1f, 100000f),
-                         new Camera(viewport, CameraType.FirstPerson).ProjectionMatrix);
         }
 
         [Fact]

@@ -320,12 +320,6 @@ namespace ContentBuilder
             return new float[] { 1, 0, 0, 0, 0, c, s, 0, 0, -s, c, 0, 0, 0, 0, 1 };
         }
 
-        static float[] RotationY(double a)
-        {
-            float c = (float)Math.Cos(a), s = (float)Math.Sin(a);
-            return new float[] { c, 0, -s, 0, 0, 1, 0, 0, s, 0, c, 0, 0, 0, 0, 1 };
-        }
-
         static float[] RotationZ(double a)
         {
             float c = (float)Math.Cos(a), s = (float)Math.Sin(a);

@@ -41,15 +41,6 @@ namespace ContentBuilder
         }
 
         /// <summary>
-        /// Writes an object whose reader needs a version number other than 0.
-        /// </summary>
-        public void WriteObject(string readerName, int readerVersion, Action<XnbWriter> body)
-        {
-            Write7BitEncodedInt(ReaderIndex(readerName, readerVersion) + 1);
-            body(this);
-        }
-
-        /// <summary>
         /// Lists a reader in the file's reader table without writing an object: the element
         /// readers that a ListReader looks up when it starts (e.g. RectangleReader for a List of Rectangle).
         /// </summary>
