@@ -11,8 +11,9 @@ using static Blockhead.Tests.ScreenDriver;
 namespace Blockhead.Tests
 {
     /// <summary>
-    /// The game's start, as Program.Main does it, in a window of its own: MonoGame runs one game
-    /// at a time, so this runs outside the collection that shares one.
+    /// The game's start, as Program.Main does it, in a window of its own. It runs outside the
+    /// collection that shares one game, so the two games never run at once, and the tests there
+    /// that buy the game cannot stop this main menu's trial thread.
     /// </summary>
     public class StartTests
     {
