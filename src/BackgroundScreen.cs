@@ -30,6 +30,10 @@ namespace Blockhead
         Song menuSong;
 
         Vector2 move = new Vector2(.01f, .01f);
+        /// <summary>
+        /// The drifting position kept in fractions of a pixel; the rectangle takes its whole part.
+        /// </summary>
+        Vector2 position;
 
         #region Initialization
 
@@ -115,8 +119,9 @@ namespace Blockhead
                 ExitScreen();
             }
             
-            fullscreen.X -= (int)move.X;
-            fullscreen.Y -= (int)move.Y;
+            position -= move;
+            fullscreen.X = (int)position.X;
+            fullscreen.Y = (int)position.Y;
 
             int maxPos = 0;
             int minPos = -50;

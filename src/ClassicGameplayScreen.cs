@@ -1080,7 +1080,11 @@ namespace Blockhead
             MediaPlayer.Volume = 0.25f;
             MediaPlayer.Stop();
             // Unloading this content manager frees every model, effect and sound loaded through
-            // it, including the converted effects.
+            // it. The converted effects are clones it does not own, so they are disposed first.
+            foreach (Effect effect in modelsWithSwitchedEffects.SelectMany(m => m.Meshes).SelectMany(m => m.Effects))
+            {
+                effect.Dispose();
+            }
             tempcontent.Unload();
             tempcontent.Dispose();
             tempcontent = null;
@@ -1095,6 +1099,8 @@ namespace Blockhead
             wheatinstanceVertexBuffer = null;
             corninstanceVertexBuffer.Dispose();
             corninstanceVertexBuffer = null;
+            bushinstanceVertexBuffer.Dispose();
+            bushinstanceVertexBuffer = null;
         }
 
         public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
@@ -1115,6 +1121,9 @@ namespace Blockhead
                 {
                     MediaPlayer.Pause();
                 }
+
+                // A hit's vibration stops while covered; the update after resuming sets it again.
+                GamePad.SetVibration((PlayerIndex)ControllingPlayer, 0, 0);
             }
             else
             {
@@ -1485,19 +1494,6 @@ namespace Blockhead
             ScreenManager.GraphicsDevice.Clear(ClearOptions.Target,
                                  Color.CornflowerBlue, 0, 0);
 
-            #region pausemenu
-
-            if (TransitionPosition > 0 || pauseAlpha > 0)
-            {
-                // The dim mixes the screen transition with the pause fade. pauseAlpha is halved,
-                // so the pause alone never goes fully black.
-                float alpha = MathHelper.Lerp(1f - TransitionAlpha, 1f, pauseAlpha / 2);
-
-                ScreenManager.FadeBackBufferToBlack(alpha);
-            }
-
-            #endregion
-
 
             string effectTechniqueName = "Toon";
 
@@ -1618,6 +1614,19 @@ namespace Blockhead
 
             // The HUD is drawn after the post-process so the text and overlays get no edge lines.
             DrawHUD();
+
+            #region pausemenu
+
+            if (TransitionPosition > 0 || pauseAlpha > 0)
+            {
+                // The dim mixes the screen transition with the pause fade. pauseAlpha is halved,
+                // so the pause alone never goes fully black.
+                float alpha = MathHelper.Lerp(1f - TransitionAlpha, 1f, pauseAlpha / 2);
+
+                ScreenManager.FadeBackBufferToBlack(alpha);
+            }
+
+            #endregion
         }
 
         void DrawHUD()

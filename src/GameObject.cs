@@ -95,14 +95,16 @@ namespace Blockhead
                     effect.CurrentTechnique = effect.Techniques[effectTechniqueName];
 
 
-                    // Orientation and scale fix-ups apply only while a root animation is playing.
+                    // Orientation and scale fix-ups apply only while a root animation is playing,
+                    // to a copy, so each effect gets them once.
+                    Matrix correction = rootCorrection;
                     if (rootCorrection != Matrix.Identity)
                     {
 
                         // Editor previews rotate 90 degrees about each axis and scale by 2.5.
                         if (animationType == ANIMATIONTYPE.Editor)
                         {
-                            rootCorrection *= Matrix.CreateRotationY(MathHelper.ToRadians(90)) *
+                            correction *= Matrix.CreateRotationY(MathHelper.ToRadians(90)) *
                                     Matrix.CreateRotationX(MathHelper.ToRadians(90)) *
                                     Matrix.CreateRotationZ(MathHelper.ToRadians(90)) *
                                     Matrix.CreateScale(2.5f);
@@ -115,14 +117,14 @@ namespace Blockhead
                             // Z, and a scale of 0.1.
                             if (npcType == NPCTYPE.Lurker)
                             {
-                                rootCorrection *= Matrix.CreateRotationY(MathHelper.ToRadians(0)) *
+                                correction *= Matrix.CreateRotationY(MathHelper.ToRadians(0)) *
                                     Matrix.CreateRotationX(MathHelper.ToRadians(90)) *
                                     Matrix.CreateRotationZ(MathHelper.ToRadians(270)) *
                                     Matrix.CreateScale(.1f);
                             }
                             if (npcType == NPCTYPE.Other)
                             {
-                                rootCorrection *= Matrix.CreateRotationY(MathHelper.ToRadians(0)) *
+                                correction *= Matrix.CreateRotationY(MathHelper.ToRadians(0)) *
                                     Matrix.CreateRotationX(MathHelper.ToRadians(90)) *
                                     Matrix.CreateRotationZ(MathHelper.ToRadians(270)) *
                                     Matrix.CreateScale(.1f);
@@ -136,7 +138,7 @@ namespace Blockhead
                     { 
                     // XNA uses row vectors, so the leftmost matrix applies first: root correction,
                     // bone, rotations Y, X, Z, then translation.
-                    Matrix world = rootCorrection * transforms[mesh.ParentBone.Index] * Matrix.CreateRotationY(modelRotationY) * Matrix.CreateRotationX(modelRotationX) * Matrix.CreateRotationZ(modelRotationZ) * Matrix.CreateTranslation(modelPosition);
+                    Matrix world = correction * transforms[mesh.ParentBone.Index] * Matrix.CreateRotationY(modelRotationY) * Matrix.CreateRotationX(modelRotationX) * Matrix.CreateRotationZ(modelRotationZ) * Matrix.CreateTranslation(modelPosition);
                     effect.Parameters["World"].SetValue(world);
                     }
 

@@ -309,6 +309,11 @@ namespace Blockhead
             // Reset MediaPlayer on unload
             MediaPlayer.Volume = 0.25f;
             MediaPlayer.Stop();
+            // The converted effects are clones the content manager does not own.
+            foreach (Effect effect in modelsWithSwitchedEffects.SelectMany(m => m.Meshes).SelectMany(m => m.Effects))
+            {
+                effect.Dispose();
+            }
             tempcontent.Unload();
             tempcontent.Dispose();
             tempcontent = null;
@@ -629,17 +634,6 @@ namespace Blockhead
             // depth buffer, which starts empty each frame because of how the target was created.
             ScreenManager.GraphicsDevice.Clear(ClearOptions.Target, Color.CornflowerBlue, 0, 0);
 
-            // If the game is transitioning on or off, fade it out to black.
-            if (TransitionPosition > 0 || pauseAlpha > 0)
-            {
-                // The fade alpha is lerped from the transition alpha toward 1, weighted by half
-                // the pause alpha. A fully covered screen therefore fades halfway between the
-                // transition fade and full black.
-                float alpha = MathHelper.Lerp(1f - TransitionAlpha, 1f, this.pauseAlpha / 2);
-
-                ScreenManager.FadeBackBufferToBlack(alpha);
-            }
-
             string technique = "Toon";
 
             foreach (var model in GameModels)
@@ -667,6 +661,17 @@ namespace Blockhead
             // The HUD is drawn after the edge-detect pass so that text and crosshair are not
             // outlined.
             DrawHUD();
+
+            // If the game is transitioning on or off, fade it out to black.
+            if (TransitionPosition > 0 || pauseAlpha > 0)
+            {
+                // The fade alpha is lerped from the transition alpha toward 1, weighted by half
+                // the pause alpha. A fully covered screen therefore fades halfway between the
+                // transition fade and full black.
+                float alpha = MathHelper.Lerp(1f - TransitionAlpha, 1f, this.pauseAlpha / 2);
+
+                ScreenManager.FadeBackBufferToBlack(alpha);
+            }
         }
 
         private void DrawHUD()

@@ -258,7 +258,11 @@ namespace Blockhead
                         this.UpdateAnimation(gameTime, this.npcState);
                     }
 
-                    Move(gameTime.ElapsedGameTime, playerPos);
+                    // The NPC stops once it is within its minimum distance of the player.
+                    if (Vector3.Distance(playerPos, this.modelPosition) > this.minDistanceToPlayer)
+                    {
+                        Move(gameTime.ElapsedGameTime, playerPos);
+                    }
 
                     // If the NPC stands exactly on playerPos the difference is zero and Normalize
                     // gives NaN components.

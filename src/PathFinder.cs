@@ -230,7 +230,9 @@ namespace Blockhead
             expand = SelectNodeToVisit(out expandedNode);
             if (expand) //Continue searching it found something to expand
             {
-                // Checks whether a player node was added to this node's links on an earlier step.
+                // Checks whether a player node was added to this node's links on an earlier step;
+                // one left at a position the player has since left is dropped first.
+                expandedNode.accessableNodes.RemoveAll(p => p.index == 1000 && p.Position != playerPos);
                 findExistance = expandedNode.accessableNodes.Where(p => p.Position == playerPos).FirstOrDefault();
 
                 //If the player is visible to the searching node, add him as a result
@@ -370,8 +372,9 @@ namespace Blockhead
         }
 
         /// <summary>
-        /// Walks the parent links back from the player position and adds each one at the front, so
-        /// the list runs from start to player. It is empty unless a path was found.
+        /// Walks the parent links back from the player position the search reached and adds each
+        /// one at the front, so the list runs from start to player. It is empty unless a path was
+        /// found.
         /// </summary>
         public LinkedList<Vector3> FinalPath()
         {
@@ -379,7 +382,7 @@ namespace Blockhead
 
             if (searchStatus == SearchStatus.PathFound)
             {
-                Vector3 back = playerPos;
+                Vector3 back = closedList.Last().Position;
                 accumulatedPath.AddFirst(back);
 
                 while (paths.ContainsKey(back))

@@ -8,7 +8,7 @@ namespace Blockhead.Tests
 {
     /// <summary>
     /// The rigid animation player, and an NPC playing its running and death clips from the built
-    /// content.
+    /// content and chasing the player.
     /// </summary>
     [Collection("Graphics")]
     public class AnimationTests
@@ -99,6 +99,22 @@ namespace Blockhead.Tests
             }
             Assert.True(npc.deathAnimationComplete);
             Assert.Equal(NPCSTATE.Dead, npc.npcState);
+        }
+
+        [Fact]
+        public void Zombie_ChasesThePlayer_AndStopsAtItsMinimumDistance()
+        {
+            NPC npc = new NPC(fixture.Game.Content, fixture.GraphicsDevice.Viewport, null,
+                @"Models\NPC\Zombie\ZombieNew", @"Models\NPC\Zombie\ZombieDyingNew", NPCTYPE.Zombie,
+                new Vector3(0, 250, 0), Vector3.Zero, 0, 100, 500, 600, 4, 1050, 100);
+            Vector3 player = new Vector3(2000, 380, 0);      // the eye of a player on the ground
+
+            // 35 units a frame covers the 1500 to the minimum distance in about 43 frames.
+            for (int i = 0; i < 120; i++)
+            {
+                npc.Update(Step(1.0 / 30), null, player);
+            }
+            Assert.InRange(Vector3.Distance(player, npc.modelPosition), 460f, 500f);
         }
     }
 }

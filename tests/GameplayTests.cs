@@ -2,7 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using CustomModelAnimation;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 using static Blockhead.Tests.ScreenDriver;
@@ -182,6 +185,31 @@ namespace Blockhead.Tests
             game.HandleInput(Pad(Buttons.X));
             Assert.Equal(gun.ClipSize, gun.AmmoLeftInClip);
             Assert.Equal(reserve - 1, gun.TotalAmmo);
+        }
+
+        [Fact]
+        public void Zombie_OnARootClip_DrawsEveryMeshWithTheSameCorrection()
+        {
+            ScreenManager manager;
+            ClassicGameplayScreen game = StartGame(out manager);
+            // Loaded through the screen's content, so the model already carries the toon effects.
+            NPC zombie = new NPC((ContentManager)Field(game, "tempcontent"), fixture.GraphicsDevice.Viewport, null, @"Models\NPC\Zombie\ZombieNew",
+                @"Models\NPC\Zombie\ZombieDyingNew", NPCTYPE.Zombie, Vector3.Zero, Vector3.Forward, 0, 100, 500, 600, 4, 1050, 100);
+            Matrix root = Matrix.CreateTranslation(10, 20, 30);
+            zombie.rigidRootPlayer = new RootAnimationPlayer();
+            zombie.rigidRootPlayer.StartClip(new ModelAnimationClip(TimeSpan.FromSeconds(1), new List<Keyframe> { new Keyframe(0, TimeSpan.Zero, root) }));
+
+            zombie.DrawRigidAnimationModel(Matrix.Identity, Matrix.Identity, zombie.rigidPlayer, zombie.rigidRootPlayer, zombie.npcType, ANIMATIONTYPE.Game, Vector3.Zero, false, "Toon");
+
+            Matrix correction = root * Matrix.CreateRotationX(MathHelper.ToRadians(90)) * Matrix.CreateRotationZ(MathHelper.ToRadians(270)) * Matrix.CreateScale(.1f);
+            Matrix[] bones = zombie.rigidPlayer.GetBoneTransforms();
+            Assert.True(zombie.model.Meshes.Count > 1);
+            foreach (ModelMesh mesh in zombie.model.Meshes)
+            {
+                Vector3 expected = Vector3.Transform(new Vector3(100, 200, 300), correction * bones[mesh.ParentBone.Index]);
+                Vector3 drawn = Vector3.Transform(new Vector3(100, 200, 300), mesh.Effects[0].Parameters["World"].GetValueMatrix());
+                Assert.True(Vector3.Distance(expected, drawn) < 0.01f, mesh.Name + ": " + drawn + " != " + expected);
+            }
         }
 
         [Fact]

@@ -33,6 +33,16 @@ namespace Blockhead.Tests
                 Assert.True(SpinWait.SpinUntil(() => entries.Count == 7, 5000));
                 Assert.Equal(new[] { "Start Survival", "Options", "Controls", "Tutorial", "Credits", "Unlock Full Game", "Exit" },
                              entries.Select(e => e.Text).ToArray());
+
+                // The backdrop drifts a hundredth of a pixel an update, turning back at its bounds.
+                List<Rectangle> drift = new List<Rectangle>();
+                for (int i = 0; i < 10000; i++)
+                {
+                    screens[0].Update(new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(1.0 / 60)), false, true);
+                    drift.Add((Rectangle)Field(screens[0], "fullscreen"));
+                }
+                Assert.Equal(new[] { -50, -40 }, new[] { drift.Min(r => r.X), drift.Min(r => r.Y) });
+                Assert.True(drift.All(r => r.X <= 0 && r.Y <= 0) && drift.Last().X > -50);
             }
         }
     }
