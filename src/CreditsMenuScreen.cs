@@ -15,7 +15,7 @@ namespace Blockhead
         #region Fields
 
         Texture2D gradientTexture;
-        Texture2D controlsTexture;
+        Texture2D citationsTexture;
 
         #endregion
 
@@ -56,7 +56,7 @@ namespace Blockhead
             ContentManager content = ScreenManager.Game.Content;
 
             gradientTexture = content.Load<Texture2D>("Textures\\InventoryScreen");
-            controlsTexture = content.Load<Texture2D>("Textures\\citations");
+            citationsTexture = content.Load<Texture2D>("Textures\\citations");
             #endregion
         }
 
@@ -126,7 +126,7 @@ namespace Blockhead
             // Both textures fill the same rectangle, so the citations image must be drawn second
             // to sit on top of the panel.
             spriteBatch.Draw(gradientTexture, background, textColor);
-            spriteBatch.Draw(controlsTexture, background, textColor);
+            spriteBatch.Draw(citationsTexture, background, textColor);
 
 
             textColor = Color.White * TransitionAlpha;

@@ -191,8 +191,8 @@ namespace Blockhead
                 // The clip count and total are read before the swap and written back after it,
                 // because the replacement instances start with their own ammo. Each value goes
                 // back into the same field it came from, so the counts carry over unchanged.
-                int totalAmmo = player.activeWeapon.AmmoLeftInClip;
-                int ClipAmmo = player.activeWeapon.TotalAmmo;
+                int clipAmmo = player.activeWeapon.AmmoLeftInClip;
+                int totalAmmo = player.activeWeapon.TotalAmmo;
                 int secondaryAmmo = 0;
                 int secondaryTotal = 0;
                 
@@ -223,8 +223,8 @@ namespace Blockhead
                 player.activeWeapon = activeW;
                 player.secondaryWeapon = secondaryW;
 
-                player.activeWeapon.AmmoLeftInClip = totalAmmo;
-                player.activeWeapon.TotalAmmo = ClipAmmo;
+                player.activeWeapon.AmmoLeftInClip = clipAmmo;
+                player.activeWeapon.TotalAmmo = totalAmmo;
                 if (player.secondaryWeapon != null)
                 {
                     player.secondaryWeapon.AmmoLeftInClip = secondaryAmmo;
