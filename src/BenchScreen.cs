@@ -21,7 +21,7 @@ namespace Blockhead
         /// <summary>
         /// The controlling index is kept only to pass on to the weapons bench.
         /// </summary>
-        int cI;
+        int controllingIndex;
 
         public BenchScreen(Player player, ContentManager content, Viewport viewport, List<Weapon> weapons, int controllingIndex)
             : base("Bench")
@@ -30,7 +30,7 @@ namespace Blockhead
             _content = content;
             _viewport = viewport;
             storeWeapons = weapons;
-            cI = controllingIndex;
+            this.controllingIndex = controllingIndex;
 
             // The title row is a static entry, not a selectable option.
             PlayerInfoMenuEntry = new StaticMenuEntry("Work Bench", "", "");
@@ -49,7 +49,7 @@ namespace Blockhead
         void WeaponsMenuEntrySelected(object sender, PlayerIndexEventArgs e)
         {
             // Passes the player's own inventory along with the weapon list to the weapons bench.
-            ScreenManager.AddScreen(new WeaponsBenchScreen(_player, _content, _viewport, storeWeapons, _player.inventory, cI), ControllingPlayer);
+            ScreenManager.AddScreen(new WeaponsBenchScreen(_player, _content, _viewport, storeWeapons, _player.inventory, controllingIndex), ControllingPlayer);
         }
     }
 }

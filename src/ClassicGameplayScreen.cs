@@ -774,14 +774,14 @@ namespace Blockhead
             #region player+weaponInformation
             if (tempPlayer != null)
             {
-                int ALIC = player.activeWeapon.AmmoLeftInClip;
-                int TA = player.activeWeapon.TotalAmmo;
-                int ALIC2 = 0;
-                int TA2 = 0;
+                int clipAmmo = player.activeWeapon.AmmoLeftInClip;
+                int totalAmmo = player.activeWeapon.TotalAmmo;
+                int secondaryAmmo = 0;
+                int secondaryTotal = 0;
                 if (player.secondaryWeapon != null)
                 {
-                    ALIC2 = player.secondaryWeapon.AmmoLeftInClip;
-                    TA2 = player.secondaryWeapon.TotalAmmo;
+                    secondaryAmmo = player.secondaryWeapon.AmmoLeftInClip;
+                    secondaryTotal = player.secondaryWeapon.TotalAmmo;
                 }
 
                 // The saved weapons came from the previous screen's content. Here they are swapped
@@ -800,12 +800,12 @@ namespace Blockhead
                 player.activeWeapon = tempWep1;
                 player.secondaryWeapon = tempWep2;
 
-                player.activeWeapon.AmmoLeftInClip = ALIC;
-                player.activeWeapon.TotalAmmo = TA;
+                player.activeWeapon.AmmoLeftInClip = clipAmmo;
+                player.activeWeapon.TotalAmmo = totalAmmo;
                 if (player.secondaryWeapon != null)
                 {
-                    player.secondaryWeapon.AmmoLeftInClip = ALIC2;
-                    player.secondaryWeapon.TotalAmmo = TA2;
+                    player.secondaryWeapon.AmmoLeftInClip = secondaryAmmo;
+                    player.secondaryWeapon.TotalAmmo = secondaryTotal;
                 }
             }
             else
@@ -2006,27 +2006,27 @@ namespace Blockhead
             // the BasicEffect cast in the loop below would throw.
             if (!modelsWithSwitchedEffects.Contains(model))
             {
-                Dictionary<Effect, Effect> tempDict = new Dictionary<Effect, Effect>();
+                Dictionary<Effect, Effect> effectMapping = new Dictionary<Effect, Effect>();
                 foreach (ModelMesh mesh in model.Meshes)
                 {
                     foreach (BasicEffect oldEffect in mesh.Effects)
                     {
                         // Mesh parts that share one BasicEffect also share one clone, so the
                         // number of effects does not multiply.
-                        if (!tempDict.ContainsKey(oldEffect))
+                        if (!effectMapping.ContainsKey(oldEffect))
                         {
                             Effect newEffect = replacementEffect.Clone();
                             // Only the texture and texture flag carry over. Any other BasicEffect
                             // settings, such as colours and lighting, are dropped.
                             newEffect.Parameters["Texture"].SetValue(oldEffect.Texture);
                             newEffect.Parameters["TextureEnabled"].SetValue(oldEffect.TextureEnabled);
-                            tempDict.Add(oldEffect, newEffect);
+                            effectMapping.Add(oldEffect, newEffect);
                         }
                     }
 
                     foreach (ModelMeshPart part in mesh.MeshParts)
                     {
-                        part.Effect = tempDict[part.Effect];
+                        part.Effect = effectMapping[part.Effect];
                     }
                 }
 

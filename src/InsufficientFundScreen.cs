@@ -178,14 +178,14 @@ namespace Blockhead
             spriteBatch.Begin();
             spriteBatch.Draw(gradientTexture, backgroundRectangle, backgroundColor);
 
-            foreach (MenuLine t in menuLines)
+            foreach (MenuLine menuLine in menuLines)
             {
                 //draw menuline backgrounds
                 backgroundColor = Color.LightGoldenrodYellow * TransitionAlpha;
-                spriteBatch.Draw(t.textBackgroundTexture, t.textBackgroundRect, backgroundColor);
+                spriteBatch.Draw(menuLine.textBackgroundTexture, menuLine.textBackgroundRect, backgroundColor);
 
                 // Text is white when the requirement is met and red when the player is short.
-                if (t.check == true)
+                if (menuLine.check == true)
                 {
                     backgroundColor = Color.White * TransitionAlpha;
                 }
@@ -194,10 +194,10 @@ namespace Blockhead
                     backgroundColor = Color.Red * TransitionAlpha;
                 }
                 //draw text in the box
-                spriteBatch.DrawString(font, t.text1, t.text1Pos, backgroundColor);
+                spriteBatch.DrawString(font, menuLine.text1, menuLine.text1Pos, backgroundColor);
                 // Subtracting the measured width right-aligns the second text so it ends at
                 // text2Pos.X.
-                spriteBatch.DrawString(font, t.text2, new Vector2(t.text2Pos.X - font.MeasureString(t.text2).X, t.text2Pos.Y), backgroundColor);
+                spriteBatch.DrawString(font, menuLine.text2, new Vector2(menuLine.text2Pos.X - font.MeasureString(menuLine.text2).X, menuLine.text2Pos.Y), backgroundColor);
             }
 
             backgroundColor = Color.White * TransitionAlpha;

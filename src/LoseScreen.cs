@@ -18,16 +18,16 @@ namespace Blockhead
         MenuEntry QuitMenuEntry;
         MenuEntry RetryMenuEntry;
 
-        int wR;
-        int zK;
-        int rC;
+        int waveReached;
+        int zombiesKilled;
+        int resourcesCollected;
 
-        PlayerIndex? cP;
+        PlayerIndex? controllingPlayer;
 
-        int d;
+        int difficulty;
 
         bool statShown = false;
-        bool qE = false;
+        bool earlyQuit = false;
         #endregion
 
         #region Initialization
@@ -48,13 +48,13 @@ namespace Blockhead
             MenuEntries.Add(QuitMenuEntry);
             MenuEntries.Add(RetryMenuEntry);
 
-            wR = waveReached;
-            zK = zombiesKilled;
-            rC = resourcsCollected;
-            cP = controllingPlayer;
+            this.waveReached = waveReached;
+            this.zombiesKilled = zombiesKilled;
+            resourcesCollected = resourcsCollected;
+            this.controllingPlayer = controllingPlayer;
 
-            this.d = difficulty;
-            qE = earlyQuit;
+            this.difficulty = difficulty;
+            this.earlyQuit = earlyQuit;
         }
 
         #endregion
@@ -67,7 +67,7 @@ namespace Blockhead
             if (!(statShown))
             {
                 statShown = true;
-                ScreenManager.AddScreen(new StatsMenuScreen(wR, zK, rC, d, qE), cP);
+                ScreenManager.AddScreen(new StatsMenuScreen(waveReached, zombiesKilled, resourcesCollected, difficulty, earlyQuit), controllingPlayer);
                 
             }
 

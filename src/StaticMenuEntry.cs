@@ -35,11 +35,11 @@ namespace Blockhead
 
         Vector2 displace = new Vector2(500, 0);
 
-        public StaticMenuEntry(string text, string text1, string text2) : base(text)
+        public StaticMenuEntry(string text, string cost, string damage) : base(text)
         {
             entryType = MENUENTRYTYPE.Static;
-            cost = text1;
-            damage = text2;
+            this.cost = cost;
+            this.damage = damage;
         }
         /// <summary>
         /// Replaces the text shown in the cost column.

@@ -17,9 +17,9 @@ namespace Blockhead
         #endregion
 
         #region Statistics fields
-        int zombK;
-        int waveR;
-        int resoC;
+        int zombiesKilled;
+        int waveReached;
+        int resourcesCollected;
         float difficulty;
         /// <summary>
         /// The multiplier shown so far. It starts at 0 and climbs to difficulty, so the total score
@@ -42,9 +42,9 @@ namespace Blockhead
         /// </summary>
         public StatsMenuScreen(int waveReached, int zombiesKilled, int resourcesCollected, int difficulty, bool quitEarly)
         {
-            waveR = waveReached;
-            zombK = zombiesKilled;
-            resoC = resourcesCollected;
+            this.waveReached = waveReached;
+            this.zombiesKilled = zombiesKilled;
+            this.resourcesCollected = resourcesCollected;
             // Halved to form the score multiplier: 2 gives 1.0 and 3 gives 1.5. The label below
             // reads under 1 as Easy, exactly 1 as Medium, and over 1 as Hard.
             this.difficulty = (float)difficulty / 2;
@@ -138,15 +138,15 @@ namespace Blockhead
             }
             spriteBatch.Draw(gradientTexture, titlePlacement, color);
                 // Draws the actual statistics stored for the player
-                spriteBatch.DrawString(font, "Wave Reached: " + waveR,
+                spriteBatch.DrawString(font, "Wave Reached: " + waveReached,
                                                new Vector2(viewportSize.X * 1 / 4,
                                                (viewportSize.Y * 1 / 5)),
                                                color);
-                spriteBatch.DrawString(font, "Lurkers Killed: " + zombK,
+                spriteBatch.DrawString(font, "Lurkers Killed: " + zombiesKilled,
                                                new Vector2(viewportSize.X * 1 / 4,
                                                (viewportSize.Y * 1 / 5) + (viewportSize.Y * 1 / 30)),
                                                color);
-                spriteBatch.DrawString(font, "Resources Collected: " + resoC,
+                spriteBatch.DrawString(font, "Resources Collected: " + resourcesCollected,
                                               new Vector2(viewportSize.X * 1 / 4,
                                               (viewportSize.Y * 1 / 5) + (viewportSize.Y * 2 / 30)),
                                               color);
@@ -157,7 +157,7 @@ namespace Blockhead
                 // Weights are wave 1000, kill 100, resource 10, times the animated multiplier,
                 // then truncated. For example, wave 5, 20 kills and 30 resources at 1.0 gives
                 // 7300.
-                spriteBatch.DrawString(font, "Total Score: " + (int)((waveR * 1000 + zombK * 100 + resoC * 10) * countDif),
+                spriteBatch.DrawString(font, "Total Score: " + (int)((waveReached * 1000 + zombiesKilled * 100 + resourcesCollected * 10) * countDif),
                                                 new Vector2(viewportSize.X * 1 / 4,
                                                             (viewportSize.Y * 1 / 5) + (viewportSize.Y * 5 / 30)),
                                                             color);

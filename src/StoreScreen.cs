@@ -21,7 +21,7 @@ namespace Blockhead
         /// <summary>
         /// Controlling player index passed through to every sub-store.
         /// </summary>
-        int cI;
+        int controllingIndex;
 
         StaticMenuEntry PlayerInfoMenuEntry;
         StoreMenuEntry WeaponsMenuEntry;
@@ -42,7 +42,7 @@ namespace Blockhead
             _content = content;
             _viewport = viewport;
             storeWeapons = weapons;
-            cI = controllingIndex;
+            this.controllingIndex = controllingIndex;
 
             // Entries show in the order they are added below; this first one only displays the
             // "Store" heading.
@@ -78,7 +78,7 @@ namespace Blockhead
         {
             // The sub-store is added on top and the store stays underneath, under the same
             // ControllingPlayer.
-            ScreenManager.AddScreen(new WeaponsStoreScreen(_player, _content, _viewport, storeWeapons, cI), ControllingPlayer);
+            ScreenManager.AddScreen(new WeaponsStoreScreen(_player, _content, _viewport, storeWeapons, controllingIndex), ControllingPlayer);
         }
 
         /// <summary>
@@ -86,7 +86,7 @@ namespace Blockhead
         /// </summary>
         void SuppliesMenuEntrySelected(object sender, PlayerIndexEventArgs e)
         {
-            ScreenManager.AddScreen(new SuppliesStoreScreen(_player, _content, _viewport, cI), ControllingPlayer);
+            ScreenManager.AddScreen(new SuppliesStoreScreen(_player, _content, _viewport, controllingIndex), ControllingPlayer);
         }      
 
         #endregion

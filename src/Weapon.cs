@@ -309,12 +309,11 @@ namespace Blockhead
             {
                 // Move back to the original position
                 d = .06f;
-                Vector3 v2 = originalModelPosition - modelPosition;
-                v2.Normalize();
+                Vector3 returnVelocity = originalModelPosition - modelPosition;
+                returnVelocity.Normalize();
 
-                Vector3 t = v2 * d;
-                float num = (float)_gameTime.ElapsedGameTime.TotalMilliseconds;
-                modelPosition += t * num;
+                Vector3 speed = returnVelocity * d;
+                modelPosition += speed * (float)_gameTime.ElapsedGameTime.TotalMilliseconds;
             }
         }
 

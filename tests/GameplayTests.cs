@@ -269,7 +269,7 @@ namespace Blockhead.Tests
             game.HandleInput(Pad(Buttons.RightShoulder));
             RunUntil(manager, () => Top(manager) is StatsMenuScreen);
             Assert.Null(Find<IndoorGameplayScreen>(manager));
-            Assert.Equal(8, Field(Find<LoseScreen>(manager), "wR"));
+            Assert.Equal(8, Field(Find<LoseScreen>(manager), "waveReached"));
 
             Top(manager).HandleInput(Pad(Buttons.B));
             MessageBoxScreen box = Assert.IsType<MessageBoxScreen>(Top(manager));
@@ -351,7 +351,7 @@ namespace Blockhead.Tests
                 RunUntil(manager, () => Find<StatsMenuScreen>(manager) != null);
                 LoseScreen lose = Find<LoseScreen>(manager);
                 StatsMenuScreen stats = Find<StatsMenuScreen>(manager);
-                Assert.Equal(new object[] { 0, 7, 3, 0.5f }, new[] { Field(stats, "waveR"), Field(stats, "zombK"), Field(stats, "resoC"), Field(stats, "difficulty") });
+                Assert.Equal(new object[] { 0, 7, 3, 0.5f }, new[] { Field(stats, "waveReached"), Field(stats, "zombiesKilled"), Field(stats, "resourcesCollected"), Field(stats, "difficulty") });
 
                 difficulty.SetValue(null, 2);
                 invertX.SetValue(null, 1);
