@@ -279,9 +279,7 @@ namespace Blockhead
             {
                 // The large grass patches are scattered across the whole map with no exclusion
                 // zone, and they keep the Billboard's default second value.
-                Billboard tempBB = new Billboard(new Vector3((float)r.Next(-25000, 25000), 250, (float)r.Next(-25000, 25000)));
-
-                Billboards.Add(tempBB);
+                Billboards.Add(new Billboard(new Vector3(r.Next(-25000, 25000), 250, r.Next(-25000, 25000))));
             }
 
             cornbillboardModel = tempcontent.Load<Model>(@"Models\Level\Farm\Billboard_cornStalk");
@@ -316,7 +314,7 @@ namespace Blockhead
 
             for (int i = 0; i < grassPatchbillboardAmount; i++)
             {
-                Vector3 temp = new Vector3((float)r.Next(-25000, 25000), 250, (float)r.Next(-25000, 25000));
+                Vector3 temp = new Vector3(r.Next(-25000, 25000), 250, r.Next(-25000, 25000));
 
                 // This is rejection sampling: it keeps redrawing until the patch lies at least
                 // 10000 units from the home entrance, so the area around home stays clear. The
@@ -324,12 +322,10 @@ namespace Blockhead
                 // the height adds only a little.
                 while (Vector3.Distance(temp, enterLocation) < 10000)
                 {
-                    temp = new Vector3((float)r.Next(-25000, 25000), 250, (float)r.Next(-25000, 25000));
+                    temp = new Vector3(r.Next(-25000, 25000), 250, r.Next(-25000, 25000));
                 }
 
-                Billboard tempBB = new Billboard(temp, (float)r.NextDouble());
-
-                GrassPatchBillboards.Add(tempBB);
+                GrassPatchBillboards.Add(new Billboard(temp, (float)r.NextDouble()));
             }
 
             wheatbillboardModel = tempcontent.Load<Model>(@"Models\Level\Farm\Billboard_wheat");
@@ -362,19 +358,17 @@ namespace Blockhead
 
             for (int i = 0; i < bushbillboardAmount; i++)
             {
-                Vector3 temp = new Vector3((float)r.Next(-25000, 25000), 250, (float)r.Next(-25000, 25000));
+                Vector3 temp = new Vector3(r.Next(-25000, 25000), 250, r.Next(-25000, 25000));
 
                 // Here position still holds the wheat origin, so bushes are kept at X >= -3603,
                 // away from the corn and wheat fields, as well as 10000 units from home. Moving or
                 // reusing position above would change where bushes may appear.
                 while (Vector3.Distance(temp, enterLocation) < 10000 || temp.X < position.X)
                 {
-                    temp = new Vector3((float)r.Next(-25000, 25000), 250, (float)r.Next(-25000, 25000));
+                    temp = new Vector3(r.Next(-25000, 25000), 250, r.Next(-25000, 25000));
                 }
 
-                Billboard tempBB = new Billboard(temp, (float)r.NextDouble());
-
-                BushBillboards.Add(tempBB);
+                BushBillboards.Add(new Billboard(temp, (float)r.NextDouble()));
             }
 
             #endregion
@@ -880,32 +874,32 @@ namespace Blockhead
 
             while (resources.Wood > 0)
             {
-                Resources.Add(new Resource(tempcontent, new Vector3((float)r.Next(-25000, 25000), 250, (float)r.Next(-25000, 25000)), RESOURCETYPE.Wood));
+                Resources.Add(new Resource(tempcontent, new Vector3(r.Next(-25000, 25000), 250, r.Next(-25000, 25000)), RESOURCETYPE.Wood));
                 resources.Wood -= 1;
             }
             while (resources.Iron > 0)
             {
-                Resources.Add(new Resource(tempcontent, new Vector3((float)r.Next(-25000, 25000), 250, (float)r.Next(-25000, 25000)), RESOURCETYPE.Iron));
+                Resources.Add(new Resource(tempcontent, new Vector3(r.Next(-25000, 25000), 250, r.Next(-25000, 25000)), RESOURCETYPE.Iron));
                 resources.Iron -= 1;
             }
             while (resources.Glass > 0)
             {
-                Resources.Add(new Resource(tempcontent, new Vector3((float)r.Next(-25000, 25000), 250, (float)r.Next(-25000, 25000)), RESOURCETYPE.Glass));
+                Resources.Add(new Resource(tempcontent, new Vector3(r.Next(-25000, 25000), 250, r.Next(-25000, 25000)), RESOURCETYPE.Glass));
                 resources.Glass -= 1;
             }
             while (resources.Plastic > 0)
             {
-                Resources.Add(new Resource(tempcontent, new Vector3((float)r.Next(-25000, 25000), 250, (float)r.Next(-25000, 25000)), RESOURCETYPE.Plastic));
+                Resources.Add(new Resource(tempcontent, new Vector3(r.Next(-25000, 25000), 250, r.Next(-25000, 25000)), RESOURCETYPE.Plastic));
                 resources.Plastic -= 1;
             }
             while (resources.Rubber > 0)
             {
-                Resources.Add(new Resource(tempcontent, new Vector3((float)r.Next(-25000, 25000), 250, (float)r.Next(-25000, 25000)), RESOURCETYPE.Rubber));
+                Resources.Add(new Resource(tempcontent, new Vector3(r.Next(-25000, 25000), 250, r.Next(-25000, 25000)), RESOURCETYPE.Rubber));
                 resources.Rubber -= 1;
             }
             while (resources.Gunpowder > 0)
             {
-                Resources.Add(new Resource(tempcontent, new Vector3((float)r.Next(-25000, 25000), 250, (float)r.Next(-25000, 25000)), RESOURCETYPE.Gunpowder));
+                Resources.Add(new Resource(tempcontent, new Vector3(r.Next(-25000, 25000), 250, r.Next(-25000, 25000)), RESOURCETYPE.Gunpowder));
                 resources.Gunpowder -= 1;
             }
         }
@@ -986,7 +980,7 @@ namespace Blockhead
             // pushes the draw towards 10. In wave 1 the largest value is 9.3, so every spawn is a
             // zombie. In wave 4, 9 + 1.2 = 10.2, so one draw in ten gives a roach. From wave 34
             // on, even 0 + 10.2 is not below 10, so every spawn is a roach.
-            if ((float)(r.Next(10)) + waveManager.wave * 0.3f < 10)
+            if (r.Next(10) + waveManager.wave * 0.3f < 10)
             {
                 tmpNpc = new NPC(tempcontent,
                 _Viewport,
@@ -1281,7 +1275,7 @@ namespace Blockhead
                         if (holdToDropSpan.TotalSeconds > 1 && player.activeWeapon.weaponName != WEAPONNAME.Fists)
                         {
                             // The refund is counted before the weapon reference is cleared.
-                            player.AdjustMoney((int)(player.activeWeapon.Cost / 3));
+                            player.AdjustMoney(player.activeWeapon.Cost / 3);
                             player.activeWeapon = null;
                             player.AddOrReplaceWeapon(Fists);
                             if (player.secondaryWeapon != null && player.secondaryWeapon.weaponName == WEAPONNAME.Fists)

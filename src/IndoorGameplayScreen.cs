@@ -411,7 +411,7 @@ namespace Blockhead
                     // Dropping a weapon refunds a third of its cost using integer division, for
                     // example 1050 becomes 350. Fists are put in its place. Fists cannot be
                     // dropped, and a secondary Fists is cleared so the player never holds two.
-                    player.AdjustMoney((int)(player.activeWeapon.Cost / 3));
+                    player.AdjustMoney(player.activeWeapon.Cost / 3);
                     player.activeWeapon = null;
                     player.AddOrReplaceWeapon(Fists);
                     if (player.secondaryWeapon != null && player.secondaryWeapon.weaponName == WEAPONNAME.Fists)

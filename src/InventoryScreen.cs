@@ -116,7 +116,7 @@ namespace Blockhead
 
             //Window Size
             Viewport viewport = ScreenManager.GraphicsDevice.Viewport;
-            Vector2 viewportSize = new Vector2((float)viewport.Width, (float)viewport.Height);
+            Vector2 viewportSize = new Vector2(viewport.Width, viewport.Height);
 
             Vector2 cancelTextPos = new Vector2(viewportSize.X / 2, viewportSize.Y * 2 / 3 - 64);
             cancelTextPos.X -= font.MeasureString("B - Cancel").X / 2;

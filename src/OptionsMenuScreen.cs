@@ -64,9 +64,7 @@ namespace Blockhead
         /// </summary>
         protected int SpeedFromDifficulty()
         {
-            
-            int magnitude = currentDifficulty + 1;
-            return magnitude;
+            return currentDifficulty + 1;
         }
         #endregion
 

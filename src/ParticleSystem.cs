@@ -40,8 +40,7 @@ namespace Blockhead
                 // The particle is moved to the back of the shared queue, so each system reuses
                 // pooled particles in turn. When amount is more than the pool size, the same
                 // particle is added twice.
-                Particle temp = useableParticles.Dequeue();
-                useableParticles.Enqueue(temp);
+                useableParticles.Enqueue(useableParticles.Dequeue());
             }
         }
 
@@ -61,8 +60,7 @@ namespace Blockhead
                 useableParticles.Peek().p = p;
 
                 particles.Add(useableParticles.Peek());
-                Particle temp = useableParticles.Dequeue();
-                useableParticles.Enqueue(temp);
+                useableParticles.Enqueue(useableParticles.Dequeue());
             }
         }
 

@@ -247,10 +247,8 @@ namespace Blockhead
                     expandedNode.accessableNodes.Remove(findExistance);
                 }
 
-                SearchNode tempExpanded = expandedNode;
-
                 //For all nodes in tempNodes, if the node is not in openList or ClosedList, add it
-                foreach (SearchNode node in tempExpanded.accessableNodes)
+                foreach (SearchNode node in expandedNode.accessableNodes)
                 {
                     // Each hop costs 1 regardless of its length, so DistanceTraveled counts hops
                     // while DistanceToGoal is in world units.
@@ -268,7 +266,7 @@ namespace Blockhead
                     }
                 }
 
-                if (tempExpanded.Position == playerPos)
+                if (expandedNode.Position == playerPos)
                 {
                     searchStatus = SearchStatus.PathFound;
                 }

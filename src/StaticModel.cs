@@ -27,11 +27,8 @@ namespace Blockhead
             // Compared against the empty string, so a null path would still try to load a model.
             if (collisionModelPath != "")
             {
-                Model tempCollisionModel = content.Load<Model>(collisionModelPath);
-                // The loaded mesh is only a source for building the collider; the local reference
-                // is then dropped.
-                collision = new BoxCollider.CollisionMesh(tempCollisionModel, 3);
-                tempCollisionModel = null;
+                // The loaded mesh is only a source for building the collider.
+                collision = new BoxCollider.CollisionMesh(content.Load<Model>(collisionModelPath), 3);
             }
         }
 
@@ -47,16 +44,12 @@ namespace Blockhead
             // collision path too.
             if (collisionModelPath != "")
             {
-                Model tempCollisionModel = content.Load<Model>(collisionModelPath);
-                collision = new BoxCollider.CollisionMesh(tempCollisionModel, 3);
-                tempCollisionModel = null;
+                collision = new BoxCollider.CollisionMesh(content.Load<Model>(collisionModelPath), 3);
 
 
                 // This path is loaded without its own empty check, so it must name a real asset
                 // whenever collision is given.
-                Model tempBulletCollisionModel = content.Load<Model>(bulletcollisionModelPath);
-                bulletCollision = new BoxCollider.CollisionMesh(tempBulletCollisionModel, 3);
-                tempBulletCollisionModel = null;
+                bulletCollision = new BoxCollider.CollisionMesh(content.Load<Model>(bulletcollisionModelPath), 3);
             }
         }
     }

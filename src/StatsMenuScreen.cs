@@ -173,8 +173,8 @@ namespace Blockhead
                 }
                 color = Color.White * TransitionAlpha;
                 spriteBatch.DrawString(font, "B - Cancel",
-                                               new Vector2((int)(viewport.Width / 6),
-                                               (int)(viewport.Height * 6 / 7 )),
+                                               new Vector2(viewport.Width / 6,
+                                               viewport.Height * 6 / 7),
                                                color);
             spriteBatch.End();
         }

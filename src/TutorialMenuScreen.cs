@@ -134,8 +134,8 @@ namespace Blockhead
             // A Button, B Button corresponding text
             color = Color.White * TransitionAlpha;
             spriteBatch.DrawString(font, "A - Next  B - Exit",
-                                            new Vector2((int)(viewport.Width / 6),
-                                            (int)(viewport.Height * 6 / 7)),
+                                            new Vector2(viewport.Width / 6,
+                                            viewport.Height * 6 / 7),
                                             color);
             spriteBatch.End();
         }
