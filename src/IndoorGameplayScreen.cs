@@ -130,7 +130,7 @@ namespace Blockhead
 
             decals = new Queue<Decal>();
             // Instantiate Player
-            player = new Player(_Viewport, new Vector3(-2100,1840,-1000));
+            player = new Player(_Viewport, exitLocation);
 
             // Gear, health, money and statistics carry over from the previous screen's player. The
             // new player object is placed at the exit location.

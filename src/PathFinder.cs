@@ -213,9 +213,8 @@ namespace Blockhead
 
         public void NextSearchType()
         {
-            // Wraps around after the third value, so this assumes SearchMethod has exactly three
-            // members in the order used by the casts.
-            searchMethod = (SearchMethod)(((int)searchMethod + 1) % 3);  //Cycle through the three search methods
+            // Wraps around at Max, which follows the three real methods.
+            searchMethod = (SearchMethod)(((int)searchMethod + 1) % (int)SearchMethod.Max);  //Cycle through the three search methods
         }
 
 
