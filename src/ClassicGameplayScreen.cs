@@ -822,9 +822,9 @@ namespace Blockhead
                 ChangeEffectUsedByModel(model.model, cartoonEffect);
             }
 
-            foreach (NPC nPC in Enemies)
+            foreach (NPC enemy in Enemies)
             {
-                ChangeEffectUsedByModel(nPC.model, cartoonEffect);
+                ChangeEffectUsedByModel(enemy.model, cartoonEffect);
             }
 
             foreach (Weapon HUDWeapon in HUDWeapons)
